@@ -1,0 +1,8 @@
+namespace Evmera.Native
+{
+    internal struct Point
+    {
+        public int x;
+        public int y;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Evmera.Checks
+{
+    internal interface IValidateCheck
+    {
+        bool Validate(CheckResult result);
+    }
+}

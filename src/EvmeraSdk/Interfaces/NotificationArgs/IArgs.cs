@@ -1,0 +1,6 @@
+namespace Evmera.NotifcationArgs
+{
+    public interface IArgs
+    {
+    }
+}
