@@ -18,7 +18,7 @@ namespace UnityEngine
         readonly int instanceId = ++lastInstanceId;
         internal bool destroyed;
 
-        public string name { get; set; }
+        public virtual string name { get; set; }
         public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() => instanceId;
@@ -75,6 +75,8 @@ namespace UnityEngine
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 
+        public static GameObject Find(string name) => all.FirstOrDefault(g => g.name == name);
+
         public void SendMessage(string methodName, object value)
         {
             foreach (var behaviour in components.OfType<MonoBehaviour>().ToArray()) Engine.Invoke(behaviour, methodName, value);
@@ -97,6 +99,11 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
+        public override string name
+        {
+            get { return gameObject.name; }
+            set { gameObject.name = value; }
+        }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
     }
 

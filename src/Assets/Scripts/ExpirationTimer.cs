@@ -18,6 +18,7 @@ namespace Evmera
         private readonly float duration;
         private float startTime;
         private float lastTickTime;
+        private bool isStarted;
         #endregion
 
         #region Constructors
@@ -33,11 +34,13 @@ namespace Evmera
         {
             SetStartTimeToNow();
             lastTickTime = startTime;
+            isStarted = true;
             Evmera.MBEventsManager.UpdateEvent.Constant += OnUpdate;
         }
 
         public virtual void Stop()
         {
+            isStarted = false;
             Evmera.MBEventsManager.UpdateEvent.Constant -= OnUpdate;
         }
 
@@ -55,7 +58,8 @@ namespace Evmera
 
         private void OnUpdate()
         {
-            if (Time.unscaledTime - lastTickTime < interval) return;
+            // A timer stopped during this frame's Update is still called by it once.
+            if (!isStarted || Time.unscaledTime - lastTickTime < interval) return;
 
             lastTickTime = Time.unscaledTime;
             Tick();

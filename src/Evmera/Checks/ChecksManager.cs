@@ -13,6 +13,7 @@ namespace Evmera.Checks
         private IUnitsCheck[] strategies;
         private float lastCheckTime;
         private bool isRoundRunning;
+        private bool isDestroyed;
         #endregion
 
         #region Constructors
@@ -26,12 +27,14 @@ namespace Evmera.Checks
         #region Methods
         public void Destroy()
         {
+            isDestroyed = true;
             Evmera.MBEventsManager.UpdateEvent.Constant -= OnUpdate;
         }
 
         private void OnUpdate()
         {
-            if (!Evmera.Camera.IsAvailable || Time.unscaledTime - lastCheckTime < Const.Check.CHECK_INTERVAL) return;
+            // Destroyed during this frame's Update, it is still called by it once.
+            if (isDestroyed || !Evmera.Camera.IsAvailable || Time.unscaledTime - lastCheckTime < Const.Check.CHECK_INTERVAL) return;
             lastCheckTime = Time.unscaledTime;
 
             var camera = Evmera.Camera.Get();
