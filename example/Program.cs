@@ -9,7 +9,7 @@ using Evmera;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-static class Program
+public static class Program
 {
     const string APPLICATION_NAME = "evmera-example";
     static readonly Queue<string> nativeEvents = new Queue<string>();
@@ -111,7 +111,7 @@ static class Program
     }
 
     // The GPU's part of the visibility check: a check point inside the viewport is seen, unblocked, in a middle light.
-    static void VisibilityCheckKernel(ComputeShader shader)
+    public static void VisibilityCheckKernel(ComputeShader shader)
     {
         var results = (float[])shader.GetBuffer("bufferOut").Data;
         var checkPoints = (Vector2[])shader.GetBuffer("bufferWorld").Data;

@@ -48,9 +48,7 @@ namespace UnityEngine
 
     public static class Time
     {
-        public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
-        public static float deltaTime { get; internal set; }
     }
 
     public static class SystemInfo
@@ -116,8 +114,6 @@ namespace UnityEngine
         public static void Step(float deltaTime)
         {
             Networking.UnityWebRequest.WaitForPending();
-            Time.deltaTime = deltaTime;
-            Time.time += deltaTime;
             Time.unscaledTime += deltaTime;
 
             foreach (var behaviour in Object.FindObjectsOfType<MonoBehaviour>().Where(b => b.enabled)) Invoke(behaviour, "Update");

@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         const int PENDING_WAIT_MILLISECONDS = 10000;
         static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseCookies = false });
@@ -77,8 +77,6 @@ namespace UnityEngine.Networking
                 error = exception.Message;
             }
         }
-
-        public void Dispose() { }
     }
 
     public static class UnityWebRequestTexture

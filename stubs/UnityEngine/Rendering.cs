@@ -106,7 +106,6 @@ namespace UnityEngine
     public sealed class Shader : Object
     {
         static readonly Dictionary<string, int> propertyIds = new Dictionary<string, int>();
-        static readonly Dictionary<string, float> globalFloats = new Dictionary<string, float>();
 
         Shader() { }
 
@@ -117,8 +116,6 @@ namespace UnityEngine
             if (!propertyIds.ContainsKey(name)) propertyIds.Add(name, propertyIds.Count + 1);
             return propertyIds[name];
         }
-
-        public static void SetGlobalFloat(string name, float value) => globalFloats[name] = value;
     }
 
     public sealed class Material : Object
@@ -154,8 +151,6 @@ namespace UnityEngine
 
     public sealed class Texture2D : Texture
     {
-        public IntPtr nativeTexture { get; private set; }
-
         Texture2D() { }
 
         public Texture2D(int width, int height)
@@ -165,9 +160,9 @@ namespace UnityEngine
         }
 
         public static Texture2D CreateExternalTexture(int width, int height, TextureFormat format, bool mipChain, bool linear, IntPtr nativeTex) =>
-            new Texture2D(width, height) { nativeTexture = nativeTex };
+            new Texture2D(width, height);
 
-        public void UpdateExternalTexture(IntPtr nativeTex) => nativeTexture = nativeTex;
+        public void UpdateExternalTexture(IntPtr nativeTex) { }
 
         // No pixels are kept: the encoded image is empty.
         public byte[] EncodeToPNG() => new byte[0];
@@ -232,14 +227,14 @@ namespace UnityEngine.Rendering
         public static implicit operator RenderTargetIdentifier(int nameID) => default(RenderTargetIdentifier);
     }
 
-    // Blits and temporary textures hold no pixels here; floats and dispatches run when the camera renders.
+    // Nothing is drawn: only a dispatch runs, when the camera renders.
     public sealed class CommandBuffer
     {
         readonly List<Action> commands = new List<Action>();
 
         internal void Execute() => commands.ForEach(command => command());
 
-        public void SetGlobalFloat(string name, float value) => commands.Add(() => Shader.SetGlobalFloat(name, value));
+        public void SetGlobalFloat(string name, float value) { }
         public void DispatchCompute(ComputeShader computeShader, int kernelIndex, int threadGroupsX, int threadGroupsY, int threadGroupsZ) =>
             commands.Add(() => computeShader.Dispatch(kernelIndex, threadGroupsX, threadGroupsY, threadGroupsZ));
         public void GetTemporaryRT(int nameID, int width, int height, int depthBuffer) { }

@@ -42,7 +42,7 @@ namespace Evmera.Tests
             StartupLog = Log.ToArray();
 
             EnvironmentSettings.Environment = EnvironmentSettings.Type.SANDBOX;
-            Resources.Load<ComputeShader>("ComputeShaders/VisibilityCheckCS").Kernel = VisibilityCheckKernel;
+            Resources.Load<ComputeShader>("ComputeShaders/VisibilityCheckCS").Kernel = Program.VisibilityCheckKernel;
             MainCamera = new GameObject("Main Camera").AddComponent<Camera>();
             EvmeraEvents.UnitActivatedEvent += unit => Events.Add($"activated {unit.name}");
             EvmeraEvents.UnitFailedActivationEvent += unit => Events.Add($"failed {unit.name}");
@@ -141,19 +141,6 @@ namespace Evmera.Tests
         protected static int Count(Server server, string endpoint)
         {
             lock (server.Received) return server.Received.Count(r => r.StartsWith(endpoint + " "));
-        }
-
-        // The GPU's part, as in the example: a check point inside the viewport is seen, unblocked, in a middle light.
-        static void VisibilityCheckKernel(ComputeShader shader)
-        {
-            var results = (float[])shader.GetBuffer("bufferOut").Data;
-            var checkPoints = (Vector2[])shader.GetBuffer("bufferWorld").Data;
-            for (var i = 0; i < checkPoints.Length; i++)
-            {
-                if (checkPoints[i].x < 0f || checkPoints[i].x > 1f || checkPoints[i].y < 0f || checkPoints[i].y > 1f) continue;
-                results[i / 5 * 4] += 1f;
-                results[i / 5 * 4 + 3] += 0.5f;
-            }
         }
 
         sealed class Disposer : IDisposable
