@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: application, time, logging, resources, scenes, XR, the Java bridge,
 // and the host's part (start-up methods, the frame loop, a click).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

@@ -8,7 +8,6 @@ using System.Text;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using AdServer;
-using Evmera;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;

@@ -5,7 +5,6 @@ using Evmera.Extensions;
 using Evmera.Native;
 using LitJson;
 using UnityEngine.Networking;
-using Debug = Evmera.Debug;
 
 namespace Evmera.Communication
 {
