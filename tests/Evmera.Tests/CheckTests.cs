@@ -44,9 +44,7 @@ namespace Evmera.Tests
         [Fact]
         public void VisibilityCheck_RendersOnTheMainCamerasPreRender_AndHandsOnEachUnitsFigures()
         {
-            StartServer("{\"ads\":[]}");
-            LoadScene();
-            Assert.True(StepUntil(Started));
+            StartSdk("{\"ads\":[]}");
             var seen = CreateUnit("Seen", 0f);
             var twoMaterials = CreateUnit("TwoMaterials", -1.5f);
             twoMaterials.MeshRenderer.materials = new[] { new Material(Shader.Find("A")), new Material(Shader.Find("B")) };
@@ -77,9 +75,7 @@ namespace Evmera.Tests
         [Fact]
         public void ValidateVisibilityCheck_NeedsEnoughPoints_LowBlockingAndLightWithinBounds()
         {
-            StartServer();
-            LoadScene();
-            Assert.True(StepUntil(Started));
+            StartSdk();
             var validate = new ValidateVisibilityCheck();
             VisibilityCheckResult Result(int points, float light, int blocking = 0, float opacity = 0f) => new VisibilityCheckResult
             {
@@ -131,9 +127,7 @@ namespace Evmera.Tests
         [Fact]
         public void AdSessionData_RegistersTheViewAfterBothChecksAndTheBestCaseDuration_AndResetCountsABounceBackOnlyWhenViewed()
         {
-            StartServer();
-            LoadScene();
-            Assert.True(StepUntil(Started));
+            StartSdk();
             var data = new AdSessionData { CurrentViewTime = 1f, OverlapCheckExecuted = true };
             Assert.False(data.ViewStateChange);
             data.VisibilityCheckExecuted = true;

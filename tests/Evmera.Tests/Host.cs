@@ -90,6 +90,27 @@ namespace Evmera.Tests
             return server;
         }
 
+        /// <summary>
+        /// The scene loaded and the SDK started against the ad server stand-in.
+        /// </summary>
+        protected Server StartSdk(string catalog = null)
+        {
+            var server = StartServer(catalog);
+            LoadScene();
+            Assert.True(StepUntil(Started));
+            return server;
+        }
+
+        protected ScriptedServer StartSdkOnScriptedServer()
+        {
+            var server = new ScriptedServer(FreePort());
+            servers.Add(server);
+            SetApplicationKey("evmera-example", server.Port);
+            LoadScene();
+            Assert.True(StepUntil(Started));
+            return server;
+        }
+
         protected static void SetApplicationKey(string application, int port) =>
             EnvironmentSettings.SetApplicationKey(ApplicationKey(application, $"http://127.0.0.1:{port}"), EnvironmentSettings.Type.SANDBOX);
 

@@ -14,9 +14,7 @@ namespace Evmera.Tests
         public void NativeEvents_SentToTheSdkObject_ReachTheWebViewOfTheirId_UntilItIsRemoved()
         {
             Application.platform = RuntimePlatform.Android;
-            StartServer("{\"ads\":[]}");
-            LoadScene();
-            Assert.True(StepUntil(Started));
+            StartSdk("{\"ads\":[]}");
             var webView = new AndroidWebView();
             var received = new List<string>();
             webView.ErrorEvent += () => received.Add("error");

@@ -56,79 +56,64 @@ namespace Evmera.Tests
         [Fact]
         public void Heartbeat_KeepsTheSessionAlive_AndItsExpiryRestartsWithANewLogin()
         {
-            using (var server = new ScriptedServer(FreePort()))
-            {
-                SetApplicationKey("evmera-example", server.Port);
-                LoadScene();
-                Assert.True(StepUntil(Started));
-                var session = Sdk.Session;
+            var server = StartSdkOnScriptedServer();
+            var session = Sdk.Session;
 
-                Step(4f);
-                Assert.True(server.Count("heartbeat") >= 3);
-                Assert.Same(session, Sdk.Session);
+            Step(4f);
+            Assert.True(server.Count("heartbeat") >= 3);
+            Assert.Same(session, Sdk.Session);
 
-                server.Status = endpoint => endpoint == "heartbeat" ? 404 : 200;
-                Assert.True(StepUntil(() => server.Count("login") == 2));
-                Assert.True(StepUntil(Started));
-                Assert.NotSame(session, Sdk.Session);
-            }
+            server.Status = endpoint => endpoint == "heartbeat" ? 404 : 200;
+            Assert.True(StepUntil(() => server.Count("login") == 2));
+            Assert.True(StepUntil(Started));
+            Assert.NotSame(session, Sdk.Session);
         }
 
         [Fact]
         public void RequestErrors_NetworkAndServerErrorsRetryThreeTimes_400IsASessionError_Other4xxFailAtOnce()
         {
-            using (var server = new ScriptedServer(FreePort()))
+            var server = StartSdkOnScriptedServer();
+
+            foreach (var (status, attempts) in new[] { (0, 4), (503, 4), (404, 1) })
             {
-                SetApplicationKey("evmera-example", server.Port);
-                LoadScene();
-                Assert.True(StepUntil(Started));
-
-                foreach (var (status, attempts) in new[] { (0, 4), (503, 4), (404, 1) })
-                {
-                    server.Status = endpoint => endpoint == "ads" ? status : 200;
-                    var before = server.Count("ads");
-                    AdModel[] ads = null;
-                    AdRequest.Send(new UnitData[0], received => ads = received);
-                    Assert.True(StepUntil(() => ads != null));
-                    Assert.Empty(ads);
-                    Assert.Equal(attempts, server.Count("ads") - before);
-                }
-
-                server.Status = endpoint => endpoint == "ads" ? 400 : 200;
-                var sessionErrors = 0;
-                Action onSessionError = () => sessionErrors++;
-                Request.SessionErrorEvent += onSessionError;
-                try
-                {
-                    AdRequest.Send(new UnitData[0], received => Assert.Fail("a session error hands back no ads"));
-                    Assert.True(StepUntil(() => sessionErrors > 0));
-                }
-                finally
-                {
-                    Request.SessionErrorEvent -= onSessionError;
-                }
-                Assert.True(StepUntil(() => server.Count("login") == 2 && Started()));
-                Assert.Equal(1, sessionErrors);
+                server.Status = endpoint => endpoint == "ads" ? status : 200;
+                var before = server.Count("ads");
+                AdModel[] ads = null;
+                AdRequest.Send(new UnitData[0], received => ads = received);
+                Assert.True(StepUntil(() => ads != null));
+                Assert.Empty(ads);
+                Assert.Equal(attempts, server.Count("ads") - before);
             }
+
+            server.Status = endpoint => endpoint == "ads" ? 400 : 200;
+            var sessionErrors = 0;
+            Action onSessionError = () => sessionErrors++;
+            Request.SessionErrorEvent += onSessionError;
+            try
+            {
+                AdRequest.Send(new UnitData[0], received => Assert.Fail("a session error hands back no ads"));
+                Assert.True(StepUntil(() => sessionErrors > 0));
+            }
+            finally
+            {
+                Request.SessionErrorEvent -= onSessionError;
+            }
+            Assert.True(StepUntil(() => server.Count("login") == 2 && Started()));
+            Assert.Equal(1, sessionErrors);
         }
 
         [Fact]
         public void Cookies_OfAResponseGoWithTheNextRequest_AndASceneChangeBeforeLoginDropsThem()
         {
-            using (var server = new ScriptedServer(FreePort()))
-            {
-                SetApplicationKey("evmera-example", server.Port);
-                LoadScene();
-                Assert.True(StepUntil(Started));
-                Step(1.2f);
-                Assert.Equal("heartbeat evmera=login", server.Requests.First(r => r.StartsWith("heartbeat ")));
+            var server = StartSdkOnScriptedServer();
+            Step(1.2f);
+            Assert.Equal("heartbeat evmera=login", server.Requests.First(r => r.StartsWith("heartbeat ")));
 
-                LoadScene();
-                LoadScene();
-                Step(0.1f);
-                Assert.Contains("login evmera=heartbeat", server.Requests);
-                Assert.Contains("login ", server.Requests);
-            }
+            LoadScene();
+            LoadScene();
+            Step(0.1f);
+            Assert.Contains("login evmera=heartbeat", server.Requests);
+            Assert.Contains("login ", server.Requests);
         }
 
         [Fact]
