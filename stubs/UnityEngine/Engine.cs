@@ -10,7 +10,7 @@ using System.Text.Json;
 namespace UnityEngine
 {
     public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer }
-    public enum RuntimeInitializeLoadType { AfterSceneLoad, BeforeSceneLoad }
+    public enum RuntimeInitializeLoadType { BeforeSceneLoad }
     public enum LogType { Error, Warning, Log, Exception }
     public enum DeviceType { Desktop }
 
@@ -227,17 +227,14 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single, Additive }
 
-    public struct Scene
-    {
-        public string name { get; internal set; }
-    }
+    public struct Scene { }
 
     // The host builds and clears the scene's objects itself; loading tells the game that it is there.
     public static class SceneManager
     {
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => sceneLoaded?.Invoke(new Scene { name = sceneName }, mode);
+        public static void LoadScene(string sceneName, LoadSceneMode mode) => sceneLoaded?.Invoke(new Scene(), mode);
     }
 }
 

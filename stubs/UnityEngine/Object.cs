@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideAndDontSave = 61 }
+    public enum HideFlags { HideAndDontSave = 61 }
     public enum PrimitiveType { Quad }
 
     [AttributeUsage(AttributeTargets.Field)]
@@ -45,7 +45,6 @@ namespace UnityEngine
         static bool IsNull(Object obj) => ReferenceEquals(obj, null) || obj.destroyed;
         public static bool operator ==(Object a, Object b) => IsNull(a) ? IsNull(b) : !IsNull(b) && ReferenceEquals(a, b);
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object obj) => !IsNull(obj);
         public override bool Equals(object other) => ReferenceEquals(this, other);
         public override int GetHashCode() => instanceId;
     }

@@ -9,19 +9,19 @@ using UnityEngine.Rendering;
 namespace UnityEngine
 {
     public enum RenderingPath { Forward }
-    public enum StereoTargetEyeMask { None, Left, Right, Both }
+    public enum StereoTargetEyeMask { None, Both }
     public enum TextureFormat { RGB565, RGBA32 }
 
     public sealed class Camera : Behaviour
     {
-        public enum MonoOrStereoscopicEye { Left, Right, Mono }
+        public enum MonoOrStereoscopicEye { Left, Right }
 
         const float DEFAULT_ASPECT = 16f / 9f;
         static readonly List<Camera> cameras = new List<Camera>();
         readonly List<KeyValuePair<CameraEvent, CommandBuffer>> commandBuffers = new List<KeyValuePair<CameraEvent, CommandBuffer>>();
 
         public float depth { get; set; }
-        public float fieldOfView { get; set; } = 60f;
+        public float fieldOfView { get; } = 60f;
         public float aspect { get; set; } = DEFAULT_ASPECT;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;

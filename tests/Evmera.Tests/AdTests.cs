@@ -21,7 +21,7 @@ namespace Evmera.Tests
 
             LoadScene();
             Assert.True(StepUntil(() => Events.Contains("activated First") && Events.Contains("activated Second")));
-            var request = server.Received.Single(r => r.StartsWith("ads "));
+            var request = Received(server).Single(r => r.StartsWith("ads "));
             Assert.Contains($"\"adUnitId\":{first.Id},\"ratio\":\"Landscape\",\"size\":\"M\"", request);
             Assert.Contains($"\"adUnitId\":{second.Id}", request);
             Assert.DoesNotContain($"\"adUnitId\":{later.Id}", request);
@@ -61,24 +61,34 @@ namespace Evmera.Tests
             Assert.Equal(0.1f, material.GetVector("_WatermarkUvSize").y);
             Assert.Equal(watermark.width / (640f * (watermark.height / 360f / 0.1f)), material.GetVector("_WatermarkUvSize").x, 5);
             Assert.True(unit.MeshRenderer.enabled);
-            Assert.True(StepUntil(() => server.Received.Contains("rendered {\"adId\":\"image\",\"accessToken\":" + $"\"{Session.AccessToken}\"}}")));
+            Assert.True(StepUntil(() => Received(server).Contains("rendered {\"adId\":\"image\",\"accessToken\":" + $"\"{Session.AccessToken}\"}}")));
         }
 
         [Fact]
         public void Click_EndsStageZeroAndPreparesTheNextStage_OnlyThen()
         {
             var javaCalls = new System.Collections.Generic.List<object[]>();
+            object textureId = null;
             Application.platform = RuntimePlatform.Android;
-            AndroidJavaObject.Host = (className, method, args) => { javaCalls.Add(new object[] { method }.Concat(args).ToArray()); return null; };
+            AndroidJavaObject.Host = (className, method, args) =>
+            {
+                if (className == "com.evmera.webview.WebViewTexture" && method == "<init>") textureId = args[2];
+                javaCalls.Add(new object[] { method }.Concat(args).ToArray());
+                return null;
+            };
             var server = StartServer("{\"ads\":[" +
                 "{\"adId\":\"video\",\"stages\":[{\"name\":\"Image\",\"url\":\"images/billboard.png\"},{\"name\":\"Video\",\"url\":\"https://v.invalid/a.mp4\"}]}," +
                 "{\"adId\":\"page\",\"stages\":[{\"name\":\"Image\",\"url\":\"images/poster.png\"},{\"name\":\"WebPage\",\"url\":\"https://p.invalid/\"}]}," +
-                "{\"adId\":\"app\",\"stages\":[{\"name\":\"Image\",\"url\":\"images/poster.png\"},{\"name\":\"Application\",\"url\":\"https://a.invalid/\"}]}]}");
+                "{\"adId\":\"app\",\"stages\":[{\"name\":\"Image\",\"url\":\"images/poster.png\"},{\"name\":\"Application\",\"url\":\"https://a.invalid/\"}]}," +
+                "{\"adId\":\"html\",\"stages\":[{\"name\":\"Html\",\"url\":\"https://h.invalid/\"},{\"name\":\"Video\",\"url\":\"https://v.invalid/h.mp4\"}]}]}");
             var video = CreateUnit("Video", -1.5f);
             var page = CreateUnit("Page", 0f);
             var app = CreateUnit("App", 1.5f);
+            var html = CreateUnit("Html", 3f);
             LoadScene();
-            Assert.True(StepUntil(() => Events.Count(e => e.StartsWith("activated")) == 3));
+            Assert.True(StepUntil(() => textureId != null));
+            SendNativeEvent(textureId, 0);
+            Assert.True(StepUntil(() => Events.Count(e => e.StartsWith("activated")) == 4));
             Assert.Equal(1f, video.MeshRenderer.material.GetFloat("_PlayButtonIsVisible"));
             Assert.False(WebView.IsOpen);
 
@@ -104,20 +114,30 @@ namespace Evmera.Tests
             Engine.Click(app.gameObject);
             Assert.Equal("https://a.invalid/", javaCalls.Last(c => (string)c[0] == "OpenUrl")[2]);
             SendNativeEvent(javaCalls.Last(c => (string)c[0] == "OpenUrl")[1], 2);
+
+            Engine.Click(html.gameObject);
+            open = javaCalls.Last(c => (string)c[0] == "OpenUrl");
+            Assert.Equal("https://v.invalid/h.mp4", open[2]);
+            SendNativeEvent(open[1], 2);
+            Assert.Equal("video done Html", Events.Last());
+            Assert.True(StepUntil(() => Count(server, "impression/video") == 2));
             Assert.Empty(Errors);
         }
 
         [Fact]
-        public void HtmlAd_DrawsTheWebViewTextureOnceThePageIsLoaded()
+        public void HtmlAd_DrawsTheWebViewTextureOnceThePageIsLoaded_AndIsDestroyedOnce()
         {
             object[] textureInit = null;
+            var destroyed = 0;
             Application.platform = RuntimePlatform.Android;
             AndroidJavaObject.Host = (className, method, args) =>
             {
                 if (className == "com.evmera.webview.WebViewTexture" && method == "<init>") textureInit = args;
+                if (method == "destroy") destroyed++;
                 return null;
             };
-            var server = StartServer("{\"ads\":[{\"adId\":\"html\",\"stages\":[{\"name\":\"Html\",\"url\":\"https://h.invalid/\"}]}]}");
+            var server = StartServer("{\"ads\":[{\"adId\":\"html\",\"stages\":[{\"name\":\"Html\",\"url\":\"https://h.invalid/\"}]},{\"stages\":[]}]}",
+                settings => settings["adSessionDuration"] = 2000);
             var unit = CreateUnit("Screen", 0f);
             LoadScene();
             Assert.True(StepUntil(() => textureInit != null));
@@ -127,6 +147,12 @@ namespace Evmera.Tests
             Assert.Contains("activated Screen", Events);
             Assert.Equal(1024, unit.MeshRenderer.material.mainTexture.width);
             Assert.True(StepUntil(() => Count(server, "rendered") == 1));
+
+            Assert.True(StepUntil(() => Events.Contains("failed Screen")));
+            var destroyedOnExpiry = destroyed;
+            LoadScene();
+            Step(0.5f);
+            Assert.Equal(destroyedOnExpiry, destroyed);
         }
 
         [Fact]

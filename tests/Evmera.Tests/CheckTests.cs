@@ -25,7 +25,7 @@ namespace Evmera.Tests
             Assert.True(StepUntil(() => Events.Count(e => e.StartsWith("activated")) == 3));
 
             Assert.True(StepUntil(() => Count(server, "impression") == 1, 2f));
-            var impression = server.Received.Single(r => r.StartsWith("impression "));
+            var impression = Received(server).Single(r => r.StartsWith("impression "));
             Assert.Contains("\"adId\":\"seen\",\"fovCoverage\":", impression);
             Assert.Contains("\"blockingOpacity\":0,\"lightCondition\":5000", impression);
 
@@ -37,8 +37,8 @@ namespace Evmera.Tests
 
             LoadScene();
             Assert.True(StepUntil(() => Count(server, "summary") == 1));
-            Assert.Contains("\"adId\":\"seen\",", server.Received.Single(r => r.StartsWith("summary ")));
-            Assert.Contains("\"bounceBack\":1}", server.Received.Single(r => r.StartsWith("summary ")));
+            Assert.Contains("\"adId\":\"seen\",", Received(server).Single(r => r.StartsWith("summary ")));
+            Assert.Contains("\"bounceBack\":1}", Received(server).Single(r => r.StartsWith("summary ")));
         }
 
         [Fact]

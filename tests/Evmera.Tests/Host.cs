@@ -158,10 +158,12 @@ namespace Evmera.Tests
         protected static void SendNativeEvent(object id, int eventId, string args = null) =>
             global::Evmera.Evmera.GameObject.SendMessage("OnNativeEvent", $"{{\"Id\":{id},\"EventId\":{eventId},\"Args\":{(args == null ? "null" : $"\"{args}\"")}}}");
 
-        protected static int Count(Server server, string endpoint)
+        protected static string[] Received(Server server)
         {
-            lock (server.Received) return server.Received.Count(r => r.StartsWith(endpoint + " "));
+            lock (server.Received) return server.Received.ToArray();
         }
+
+        protected static int Count(Server server, string endpoint) => Received(server).Count(r => r.StartsWith(endpoint + " "));
 
         sealed class Disposer : IDisposable
         {

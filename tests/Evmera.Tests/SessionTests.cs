@@ -26,7 +26,7 @@ namespace Evmera.Tests
             {
                 Sdk.StartEvent -= onStart;
             }
-            var login = server.Received.Single(r => r.StartsWith("login "));
+            var login = Received(server).Single(r => r.StartsWith("login "));
             Assert.Contains($"\"applicationKey\":\"{EnvironmentSettings.ApplicationKey}\"", login);
             Assert.Contains("\"sdkVersion\":\"1.0.1b1\"", login);
             Assert.True(Sdk.Session.IsActive);
@@ -133,7 +133,7 @@ namespace Evmera.Tests
             LoadScene();
             Assert.True(StepUntil(() => Count(server, "login") == 2 && Started()));
             Assert.True(sdkObject == null);
-            Assert.Contains(server.Received, r => r.StartsWith("summary ") && r.Contains("\"adId\":\"sky-video\""));
+            Assert.Contains(Received(server), r => r.StartsWith("summary ") && r.Contains("\"adId\":\"sky-video\""));
         }
     }
 }

@@ -80,6 +80,7 @@ namespace Evmera.AdUnit
             }
             expirationTimer = null;
             nextBehaviour = null;
+            Behaviour = null;
             Owner.IsRendered = false;
         }
 

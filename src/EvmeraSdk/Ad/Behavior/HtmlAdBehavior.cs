@@ -36,12 +36,15 @@ namespace Evmera.AdUnit.Behavior
             base.Apply();
 
             AdRenderedRequest.Send(AdData.Id);
+
+            Unit.InteractionEvent += Done;
         }
 
         public override void Destroy()
         {
             base.Destroy();
 
+            Unit.InteractionEvent -= Done;
             webViewTexture.PageLoadedEvent -= Ready;
             webViewTexture.TextureUpdateAvalableEvent -= OnTextureUpdateAvalable;
             webViewTexture.Destroy();
