@@ -12,6 +12,12 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute { }
 
+    // Unity throws it when a destroyed object is used as if it were alive.
+    public sealed class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(Object obj) : base($"The object of type '{obj.GetType().Name}' has been destroyed but you are still trying to access it.") { }
+    }
+
     public class Object
     {
         static int lastInstanceId;

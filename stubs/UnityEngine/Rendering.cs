@@ -77,7 +77,7 @@ namespace UnityEngine
         }
         public Material material
         {
-            get { return materials[0]; }
+            get { return destroyed ? throw new MissingReferenceException(this) : materials[0]; }
             set { materials[0] = value; }
         }
     }

@@ -32,14 +32,20 @@ namespace Evmera.Tests
         }
 
         [Fact]
-        public void EmptyAdOrMissingImage_FailsActivation()
+        public void EmptyAdOrMissingOrRefusedImage_FailsActivation_WithoutASessionError()
         {
-            StartServer("{\"ads\":[{\"stages\":[]},{\"adId\":\"lost\",\"stages\":[{\"name\":\"Image\",\"url\":\"images/missing.png\"}]}]}");
-            CreateUnit("Empty", -1f);
-            CreateUnit("Lost", 1f);
-            LoadScene();
-            Assert.True(StepUntil(() => Events.Contains("failed Empty") && Events.Contains("failed Lost")));
-            Assert.DoesNotContain(Events, e => e.StartsWith("activated"));
+            using (var imageHost = new ScriptedServer(FreePort()) { Status = endpoint => 400 })
+            {
+                var server = StartServer("{\"ads\":[{\"stages\":[]},{\"adId\":\"lost\",\"stages\":[{\"name\":\"Image\",\"url\":\"images/missing.png\"}]}," +
+                    $"{{\"adId\":\"refused\",\"stages\":[{{\"name\":\"Image\",\"url\":\"http://127.0.0.1:{imageHost.Port}/refused.png\"}}]}}]}}");
+                CreateUnit("Empty", -1f);
+                CreateUnit("Lost", 1f);
+                CreateUnit("Refused", 3f);
+                LoadScene();
+                Assert.True(StepUntil(() => Events.Contains("failed Empty") && Events.Contains("failed Lost") && Events.Contains("failed Refused")));
+                Assert.DoesNotContain(Events, e => e.StartsWith("activated"));
+                Assert.Equal(1, Count(server, "login"));
+            }
         }
 
         [Fact]

@@ -220,7 +220,7 @@ namespace Evmera.Tests
                         if (line.StartsWith("Cookie: ")) cookie = line.Substring(8);
                         if (line.StartsWith("Content-Length: ")) length = int.Parse(line.Substring(16));
                     }
-                    await reader.ReadAsync(new char[length], 0, length);
+                    if (length > 0) await reader.ReadAsync(new char[length], 0, length);
                     lock (Requests) Requests.Add($"{endpoint} {cookie}");
 
                     var status = Status(endpoint);

@@ -120,7 +120,7 @@ namespace Evmera.Tests
         public void NewScene_TearsDownWithASummaryAndStartsAgain_AnAdditiveSceneDoesNot()
         {
             var server = StartServer();
-            CreateUnit("Billboard", 0f);
+            var unit = CreateUnit("Billboard", 0f);
             LoadScene();
             Assert.True(StepUntil(() => Events.Contains("activated Billboard")));
             var sdkObject = Sdk.GameObject;
@@ -130,6 +130,8 @@ namespace Evmera.Tests
             Assert.Same(sdkObject, Sdk.GameObject);
             Assert.Equal(1, Count(server, "login"));
 
+            // Unity unloads the old scene, its units with their ads' stages, before it tells of the new one.
+            UnityEngine.Object.DestroyImmediate(unit.gameObject);
             LoadScene();
             Assert.True(StepUntil(() => Count(server, "login") == 2 && Started()));
             Assert.True(sdkObject == null);

@@ -27,5 +27,8 @@ namespace Evmera.Communication
         }
 
         protected override void Failed() => callback(false, null);
+
+        // The image is not the session's: a refused image only fails it.
+        protected override void SessionError(UnityWebRequest request) => Failed();
     }
 }
