@@ -37,6 +37,7 @@ namespace UnityEngine
             var gameObject = obj as GameObject;
             if (gameObject != null)
             {
+                foreach (var child in GameObject.all.Where(g => ReferenceEquals(g.transform.parent, gameObject.transform)).ToArray()) DestroyImmediate(child);
                 foreach (var component in gameObject.components.ToArray()) DestroyImmediate(component);
                 GameObject.all.Remove(gameObject);
             }
@@ -103,7 +104,7 @@ namespace UnityEngine
     public class Component : Object
     {
         public GameObject gameObject { get; internal set; }
-        public Transform transform => gameObject.transform;
+        public Transform transform => destroyed ? throw new MissingReferenceException(this) : gameObject.transform;
         public override string name
         {
             get { return gameObject.name; }

@@ -42,6 +42,24 @@ namespace Evmera.Tests
         }
 
         [Fact]
+        public void Checks_GoOnWithTheCameraThatTakesOverFromADestroyedMainCamera()
+        {
+            var server = StartServer("{\"ads\":[{\"adId\":\"seen\",\"stages\":[{\"name\":\"Image\",\"url\":\"images/billboard.png\"}]}]}",
+                settings => settings["adSessionDuration"] = 60000);
+            CreateUnit("Seen", 0f);
+            var intro = new GameObject("Intro Camera").AddComponent<Camera>();
+            intro.depth = 1f;
+            intro.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+            LoadScene();
+            Assert.True(StepUntil(() => Events.Contains("activated Seen")));
+            Step(1.5f);
+            Assert.Equal(0, Count(server, "impression"));
+
+            UnityEngine.Object.DestroyImmediate(intro.gameObject);
+            Assert.True(StepUntil(() => Count(server, "impression") == 1, 2f));
+        }
+
+        [Fact]
         public void VisibilityCheck_RendersOnTheMainCamerasPreRender_AndHandsOnEachUnitsFigures()
         {
             StartSdk("{\"ads\":[]}");

@@ -10,6 +10,7 @@ namespace Evmera.Checks
     {
         #region Fields
         private IUnitsCheck[] strategies;
+        private UnityEngine.Camera strategiesCamera;
         private float lastCheckTime;
         private bool isRoundRunning;
         private bool isDestroyed;
@@ -37,8 +38,11 @@ namespace Evmera.Checks
             lastCheckTime = Time.unscaledTime;
 
             var camera = Evmera.Camera.Get();
-            if (strategies == null)
+            // A destroyed main camera takes its checks camera with it: the checks go on with the one made in its place.
+            if (strategies == null || camera != strategiesCamera)
             {
+                strategiesCamera = camera;
+                isRoundRunning = false;
                 strategies = new IUnitsCheck[] { new VisibilityCheckStrategy(camera), new VROverlapCheckStrategy(camera) };
                 foreach (var strategy in strategies)
                 {
