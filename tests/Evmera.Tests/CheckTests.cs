@@ -42,6 +42,23 @@ namespace Evmera.Tests
         }
 
         [Fact]
+        public void AUnitDestroyedMidScene_LeavesTheOthersChecked_AndAsksForNoMoreAds()
+        {
+            var server = StartServer("{\"ads\":[{\"adId\":\"seen\",\"stages\":[{\"name\":\"Image\",\"url\":\"images/billboard.png\"}]}]}");
+            var gone = CreateUnit("Gone", -1.5f);
+            CreateUnit("Seen", 0f);
+            LoadScene();
+            Assert.True(StepUntil(() => Events.Count(e => e.StartsWith("activated")) == 2));
+
+            UnityEngine.Object.DestroyImmediate(gone.gameObject);
+            Assert.True(StepUntil(() => Count(server, "impression") == 1, 2f));
+            Assert.True(StepUntil(() => Events.Contains("deactivated Gone") && Events.Count(e => e == "activated Seen") == 2));
+            Step(0.5f);
+            Assert.Equal(2, Count(server, "ads"));
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
         public void Checks_GoOnWithTheCameraThatTakesOverFromADestroyedMainCamera()
         {
             var server = StartServer("{\"ads\":[{\"adId\":\"seen\",\"stages\":[{\"name\":\"Image\",\"url\":\"images/billboard.png\"}]}]}",

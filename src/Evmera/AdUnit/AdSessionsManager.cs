@@ -15,7 +15,8 @@ namespace Evmera.AdUnit
         #endregion
 
         #region Properties
-        public Unit[] RenderedUnits => sessions.Where(s => s.Owner.IsRendered).Select(s => s.Owner).ToArray();
+        // A unit that the game has destroyed is no longer checked, nor asks for ads.
+        public Unit[] RenderedUnits => sessions.Where(s => s.Owner != null && s.Owner.IsRendered).Select(s => s.Owner).ToArray();
         #endregion
 
         #region Constructors
@@ -48,7 +49,7 @@ namespace Evmera.AdUnit
 
         private void Activate(IEnumerable<AdSession> toActivate)
         {
-            var requested = toActivate.Where(s => !s.IsRequested).ToArray();
+            var requested = toActivate.Where(s => s.Owner != null && !s.IsRequested).ToArray();
             if (requested.Length == 0) return;
 
             foreach (var session in requested)
