@@ -181,17 +181,17 @@ namespace Evmera.Tests
     public sealed class ScriptedServer : IDisposable
     {
         readonly TcpListener listener;
-        readonly string loginBody;
 
         public List<string> Requests { get; } = new List<string>();
         public Func<string, int> Status { get; set; } = endpoint => 200;
         public int Port { get; }
+        public string LoginBody { get; set; }
 
         public ScriptedServer(int port)
         {
             Port = port;
             var settings = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "settings.json")));
-            loginBody = new JsonObject { ["data"] = new JsonObject { ["accessToken"] = "scripted", ["settings"] = settings["settings"].DeepClone() } }.ToJsonString();
+            LoginBody = new JsonObject { ["data"] = new JsonObject { ["accessToken"] = "scripted", ["settings"] = settings["settings"].DeepClone() } }.ToJsonString();
             listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
             Task.Run(Listen);
@@ -225,7 +225,7 @@ namespace Evmera.Tests
 
                     var status = Status(endpoint);
                     if (status == 0) continue;
-                    var body = endpoint == "login" && status == 200 ? loginBody : "{}";
+                    var body = endpoint == "login" && status == 200 ? LoginBody : "{}";
                     var response = $"HTTP/1.1 {status} Scripted\r\nSet-Cookie: evmera={endpoint}\r\nContent-Length: {body.Length}\r\nConnection: close\r\n\r\n{body}";
                     await stream.WriteAsync(Encoding.ASCII.GetBytes(response));
                 }

@@ -33,10 +33,16 @@ namespace Evmera.Tests
         }
 
         [Fact]
-        public void LoginRefusedOrServerDown_FailsActivation_AndCleansUp()
+        public void LoginRefusedOrServerDownOrNotAnswered_FailsActivation_AndCleansUp()
         {
             SetApplicationKey("evmera-example", FreePort());
             AssertActivationFails();
+
+            using (var portal = new ScriptedServer(FreePort()) { LoginBody = "<html>Sign in to the network</html>" })
+            {
+                SetApplicationKey("evmera-example", portal.Port);
+                AssertActivationFails();
+            }
 
             var server = StartServer();
             SetApplicationKey("unknown-game", ServerPort);

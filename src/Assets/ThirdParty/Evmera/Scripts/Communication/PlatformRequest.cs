@@ -83,7 +83,17 @@ namespace Evmera.Communication
                 Cookies.CacheFrom(request);
             }
 
-            var response = JsonMapper.ToObject<TResponse>(request.downloadHandler.text);
+            TResponse response;
+            try
+            {
+                response = JsonMapper.ToObject<TResponse>(request.downloadHandler.text);
+            }
+            catch (JsonException)
+            {
+                // A body that is not the server's answer (a proxy's page, say) fails the request, as an error body does.
+                Failed();
+                return;
+            }
             if (response.IsError())
             {
                 Debug.Log("Response ERROR: {0}", string.Join(", ", response.errors));
