@@ -8,8 +8,6 @@ namespace Evmera.Tests
 {
     public class AdTests : HostTest
     {
-        const string IMAGE_ONLY_CATALOG = "{\"ads\":[{\"adId\":\"image\",\"stages\":[{\"name\":\"Image\",\"url\":\"images/billboard.png\"}]}]}";
-
         [Fact]
         public void Delivery_OneRequestCarriesTheImmediateUnits_AnotherUnitAsksWhenFirstVisible()
         {

@@ -44,7 +44,7 @@ namespace Evmera.Tests
         [Fact]
         public void AUnitDestroyedMidScene_LeavesTheOthersChecked_AndAsksForNoMoreAds()
         {
-            var server = StartServer("{\"ads\":[{\"adId\":\"seen\",\"stages\":[{\"name\":\"Image\",\"url\":\"images/billboard.png\"}]}]}");
+            var server = StartServer(IMAGE_ONLY_CATALOG);
             var gone = CreateUnit("Gone", -1.5f);
             CreateUnit("Seen", 0f);
             LoadScene();
@@ -61,8 +61,7 @@ namespace Evmera.Tests
         [Fact]
         public void Checks_GoOnWithTheCameraThatTakesOverFromADestroyedMainCamera()
         {
-            var server = StartServer("{\"ads\":[{\"adId\":\"seen\",\"stages\":[{\"name\":\"Image\",\"url\":\"images/billboard.png\"}]}]}",
-                settings => settings["adSessionDuration"] = 60000);
+            var server = StartServer(IMAGE_ONLY_CATALOG, settings => settings["adSessionDuration"] = 60000);
             CreateUnit("Seen", 0f);
             var intro = new GameObject("Intro Camera").AddComponent<Camera>();
             intro.depth = 1f;

@@ -23,6 +23,7 @@ namespace Evmera.Tests
     public abstract class HostTest : IDisposable
     {
         public const string UNSUPPORTED_UNITY_VERSION = "2017.3.0f1";
+        protected const string IMAGE_ONLY_CATALOG = "{\"ads\":[{\"adId\":\"image\",\"stages\":[{\"name\":\"Image\",\"url\":\"images/billboard.png\"}]}]}";
         const float FRAME = 0.05f;
         static readonly string DATA = Path.Combine(AppContext.BaseDirectory, "data");
         public static readonly string[] StartupLog;

@@ -15,7 +15,7 @@ namespace Evmera.AdUnit
         #endregion
 
         #region Properties
-        // A unit that the game has destroyed is no longer checked, nor asks for ads.
+        // A unit that the game has destroyed is no longer checked.
         public Unit[] RenderedUnits => sessions.Where(s => s.Owner != null && s.Owner.IsRendered).Select(s => s.Owner).ToArray();
         #endregion
 
@@ -49,6 +49,7 @@ namespace Evmera.AdUnit
 
         private void Activate(IEnumerable<AdSession> toActivate)
         {
+            // Nor does it ask for ads.
             var requested = toActivate.Where(s => s.Owner != null && !s.IsRequested).ToArray();
             if (requested.Length == 0) return;
 
