@@ -194,11 +194,15 @@ namespace UnityEngine
         // Host side: what the buffer holds, for the host's kernel to read and write.
         public Array Data { get; private set; }
 
-        public ComputeBuffer(int count, int stride) { }
+        public ComputeBuffer(int count, int stride)
+        {
+            if (count <= 0) throw new ArgumentException("Attempting to create a zero length compute buffer", nameof(count));
+        }
 
         public void SetData(Array data) => Data = (Array)data.Clone();
         public void GetData(Array data) => Array.Copy(Data, data, Math.Min(Data.Length, data.Length));
-        public void Release() { }
+        // A released buffer holds nothing more.
+        public void Release() => Data = null;
     }
 
     public sealed class ComputeShader : Object

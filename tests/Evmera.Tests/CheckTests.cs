@@ -50,6 +50,7 @@ namespace Evmera.Tests
             LoadScene();
             Assert.True(StepUntil(() => Events.Count(e => e.StartsWith("activated")) == 2));
 
+            Step(0.2f);
             UnityEngine.Object.DestroyImmediate(gone.gameObject);
             Assert.True(StepUntil(() => Count(server, "impression") == 1, 2f));
             Assert.True(StepUntil(() => Events.Contains("deactivated Gone") && Events.Count(e => e == "activated Seen") == 2));
@@ -85,6 +86,11 @@ namespace Evmera.Tests
             var behind = CreateUnit("Behind", 0f);
             behind.transform.position = new Vector3(0f, 0f, -4f);
 
+            seen.MeshRenderer.material.renderQueue = 2000;
+            seen.MeshRenderer.sortingOrder = 3;
+            // A round left undone, as a restart leaves it.
+            new VisibilityCheckStrategy(Sdk.Camera.Get()).Setup(new[] { seen });
+
             var strategy = new VisibilityCheckStrategy(Sdk.Camera.Get());
             var results = new List<VisibilityCheckResult>();
             strategy.UnitCheckDoneEvent += result => results.Add((VisibilityCheckResult)result);
@@ -99,6 +105,15 @@ namespace Evmera.Tests
             Assert.Equal(seen.Id, figures.OwnerId);
             Assert.Equal(5, figures.VisiblePointsCount);
             Assert.Equal(2.5f, figures.GrayscaleDifferenceSum);
+            Assert.Equal(2000, seen.MeshRenderer.material.renderQueue);
+            Assert.Equal(3, seen.MeshRenderer.sortingOrder);
+
+            // No valid unit: no GPU round, each unit handed on as not seen.
+            strategy.Setup(new[] { twoMaterials, behind });
+            strategy.Execute();
+            Engine.Step(0.01f);
+            strategy.Complete();
+            Assert.Equal(new[] { twoMaterials.Id, behind.Id, seen.Id, twoMaterials.Id, behind.Id }, results.Select(r => r.OwnerId));
 
             var data = new AdSessionData();
             new VisibilityResultHandlerBehavior().AddResult(data, figures);
