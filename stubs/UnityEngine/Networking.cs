@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         const int PENDING_WAIT_MILLISECONDS = 10000;
         static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseCookies = false });
@@ -36,6 +36,13 @@ namespace UnityEngine.Networking
         public void SetRequestHeader(string name, string value) => requestHeaders[name] = value;
         public string GetResponseHeader(string name) => responseHeaders.TryGetValue(name, out var value) ? value : null;
         public Dictionary<string, string> GetResponseHeaders() => responseHeaders;
+
+        // The handlers go with the request, as the engine's own defaults have it.
+        public void Dispose()
+        {
+            downloadHandler = null;
+            uploadHandler = null;
+        }
 
         public AsyncOperation SendWebRequest()
         {

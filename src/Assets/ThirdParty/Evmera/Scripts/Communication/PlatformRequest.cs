@@ -42,6 +42,8 @@ namespace Evmera.Communication
             {
                 Succeeded(request);
             }
+            // Handled on any outcome (a retry sends a new one): it goes, with its native handlers.
+            request.Dispose();
         }
 
         protected override void NetworkError(UnityWebRequest request) => Failed();
