@@ -50,6 +50,7 @@ namespace Evmera.Tests
             LoadScene();
             Assert.True(StepUntil(() => Events.Count(e => e.StartsWith("activated")) == 2));
 
+            // Both units are in the running round when one goes.
             Step(0.2f);
             UnityEngine.Object.DestroyImmediate(gone.gameObject);
             Assert.True(StepUntil(() => Count(server, "impression") == 1, 2f));
